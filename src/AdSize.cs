@@ -1,0 +1,11 @@
+/// <summary>
+/// Banner size options for the mock ad layout.
+/// </summary>
+public enum AdSize
+{
+	BANNER = 0,
+	IAB_MRECT = 1,
+	IAB_BANNER = 2,
+	IAB_LEADERBOARD = 3,
+	SMART_BANNER = 4,
+}
