@@ -23,7 +23,7 @@ public class GameTests
 	}
 
 	static string At(int n) => Example.TagAt(Example.Cell(n));
-	static int Value(int n) => At(n) == "." ? -1 : int.Parse(At(n));
+	static int Value(int n) => int.TryParse(At(n), out int value) ? value : -1;
 	static int Next => int.Parse(Example.TagAt(Example.nextStone));
 	static int Bar => GameObject.FindGameObjectsWithTag(Example.barTag).Length;
 	static string Board => string.Join(",", Enumerable.Range(0, 20).Select(At));
@@ -132,7 +132,10 @@ public class GameTests
 			{
 				Assert.Equal(before + stone, Value(cell));
 				Assert.Equal(cell < 16, MainController.play);
-				Assert.Equal(cell < 16 ? "0" : ".", cell < 16 ? At(cell + 4) : ".");
+				if (cell < 16)
+				{
+					Assert.Equal("0", At(cell + 4));
+				}
 			}
 		}
 		Assert.False(MainController.play);
