@@ -34,12 +34,6 @@ public class GameTests
 		Example.Run(seconds);
 	}
 
-	static void Frame(int n)
-	{
-		Engine.Click(Example.Cell(n));
-		Engine.RunFrame();
-	}
-
 	static int Frontier(int column) => Enumerable.Range(0, 5).Select(row => row * 4 + column).First(n => Value(n) is >= 0 and < 10);
 
 	// Drops the next stone where a player aiming for tens would; returns the cell, the stone and the cell's value before.
@@ -56,7 +50,7 @@ public class GameTests
 	public void FirstClickStartsPlay()
 	{
 		Assert.False(MainController.play);
-		Frame(9);
+		Click(9, Time.deltaTime);
 		Assert.True(MainController.play);
 		Assert.All(Enumerable.Range(0, 4), n => Assert.InRange(Value(n), 1, 5));
 		Assert.All(Enumerable.Range(4, 16), n => Assert.Equal(".", At(n)));
@@ -74,7 +68,7 @@ public class GameTests
 	{
 		Click(0);
 		int stone = Next, cell = Enumerable.Range(0, 4).First(n => Value(n) + stone < 10), before = Value(cell);
-		Frame(cell);
+		Click(cell, Time.deltaTime);
 		Example.Run(1 / 3f);
 		Assert.Equal(before + stone, Value(cell));
 		Assert.Equal(stone, MainController.intScore);
@@ -209,7 +203,7 @@ public class GameTests
 	public void ClicksOffTheGridOrDuringAFlightChangeNothing()
 	{
 		Click(0);
-		Frame(0);
+		Click(0, Time.deltaTime);
 		string board = Board;
 		Click(1);
 		Assert.Contains("Object not created", log.ToString());
@@ -229,7 +223,7 @@ public class GameTests
 	[Fact]
 	public void PauseStopsCountdownAndClicksAndGameOverStopsUpdate()
 	{
-		Frame(0);
+		Click(0, Time.deltaTime);
 		MainController.pause = true;
 		string board = Board;
 		Click(1, 3f);
