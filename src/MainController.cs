@@ -55,6 +55,15 @@ public class MainController : MonoBehaviour
 		maxWidthGrid = 4;
 		initialSpeed = 110;
 		intActivate = 2;
+		// A new game first removes the stones and the bar that the last game left.
+		if (listBox != null)
+		{
+			for (int i = 0; i < listBox.Length; i++)
+			{
+				Destroy(listBox[i]);
+			}
+			clearSlider();
+		}
 		// Cells are indexed row-major: index = row * maxWidthGrid + column, so 4 wide by 5 high
 		// gives indices 0 to 19.
 		listBox = new GameObject[maxWidthGrid * maxHeightGrid];

@@ -133,8 +133,10 @@ public class GameTests
 			}
 		}
 		Assert.False(MainController.play);
-		Click(1);
+		Click(1, Time.deltaTime);
 		Assert.True(MainController.play);
+		Assert.All(Enumerable.Range(4, 16), n => Assert.Equal(".", At(n)));
+		Assert.Equal(20, Bar);
 	}
 
 	[Fact]
