@@ -143,7 +143,8 @@ public class MainController : MonoBehaviour
 					RaycastHit2D hit = Physics2D.Raycast(new Vector2(touchPosition.x, touchPosition.y), Vector2.zero);
 					int indexBox = IndexOf(listBox, hit.transform.gameObject);
 					// A click on a stone below ten starts a drop; a stone above ten is instead
-					// spent through setActive while activations remain.
+					// spent through setActive while activations remain, unless the stone in flight
+					// is headed for the cell above it.
 					if (indexBox >= 0 && int.Parse(hit.transform.gameObject.tag) < 10)
 					{
 						if (generatedBox && !boxMove)
@@ -157,7 +158,7 @@ public class MainController : MonoBehaviour
 						}
 						return;
 					}
-					else if (indexBox >= 0 && int.Parse(hit.transform.gameObject.tag) > 10 && intActivate > 0)
+					else if (indexBox >= 0 && int.Parse(hit.transform.gameObject.tag) > 10 && intActivate > 0 && !(boxMove && position == indexBox + maxWidthGrid))
 					{
 						setActive(indexBox);
 					}

@@ -155,7 +155,10 @@ public class GameTests
 		int units = Value(4) % 10, above = units + Next < 10 ? Next : 0;
 		if (above > 0)
 		{
-			Click(8);
+			// A click on 4 while the stone flies onto 8 spends nothing.
+			Click(8, Time.deltaTime);
+			Click(4);
+			Assert.Equal(2, MainController.intActivate);
 		}
 		Click(4);
 		Assert.Equal(units + above, Value(4));
