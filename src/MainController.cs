@@ -309,16 +309,16 @@ public class MainController : MonoBehaviour
 			GameObject myBox = Instantiate(boxes[boxes.Length - 1], place, Quaternion.identity) as GameObject;
 			// The chosen cell's tag is taken modulo ten, then one is subtracted to form a prefab
 			// index.
-			int zxc = int.Parse(listBox[boxPosition].tag) % 10 - 1;
+			int unitsIndex = int.Parse(listBox[boxPosition].tag) % 10 - 1;
 
 			Destroy(listBox[boxPosition]);
 			listBox[boxPosition] = null;
-			listBox[boxPosition] = Instantiate(boxes[getValue + zxc], place, Quaternion.identity) as GameObject;
-			if (getValue + zxc + 1 == 10)
+			listBox[boxPosition] = Instantiate(boxes[getValue + unitsIndex], place, Quaternion.identity) as GameObject;
+			if (getValue + unitsIndex + 1 == 10)
 			{
 				StartCoroutine(isTen(boxPosition));
 			}
-			if (getValue + zxc > 9)
+			if (getValue + unitsIndex > 9)
 			{
 				StartCoroutine(MoreTen(boxPosition));
 			}
