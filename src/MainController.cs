@@ -334,13 +334,13 @@ public class MainController : MonoBehaviour
 	void AutomaticStep()
 	{
 		// A random column is scanned upward for the first stone below ten to receive the drop.
-		int position0 = UnityEngine.Random.Range(0, maxWidthGrid);
+		int column = UnityEngine.Random.Range(0, maxWidthGrid);
 		for (int i = 0; i < maxHeightGrid; i++)
 		{
-			GameObject gm = listBox[position0 + i * maxWidthGrid];
+			GameObject gm = listBox[column + i * maxWidthGrid];
 			if (gm && int.Parse(gm.tag) < 10)
 			{
-				position = position0 + i * maxWidthGrid;
+				position = column + i * maxWidthGrid;
 				break;
 			}
 		}
